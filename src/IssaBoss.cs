@@ -1,0 +1,23 @@
+using UnityEngine;
+
+/// <summary>
+/// Start and Update are empty, so this component does nothing at runtime.
+/// </summary>
+public class IssaBoss : MonoBehaviour
+{
+    #region var
+    /*Part manager for 1 of irenicus, post transition.*/
+    #endregion
+
+    // Start is called before the first frame update
+    void Start()
+    {
+
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+
+    }
+}
