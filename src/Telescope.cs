@@ -85,6 +85,7 @@ public class Telescope : MonoBehaviour
         slowGameStart = true;
         startInputPrompt.SetActive(false);
         yield return new WaitForSeconds(0.69f);
+        tutorialActive = true;
     }
 
     void QuickStart()
