@@ -43,6 +43,8 @@ public class Telescope : MonoBehaviour
     {
         if(playerCancel)
         {
+            // One press starts the game once: the prompt is gone, so Update no longer clears it.
+            playerCancel = false;
             // Disabling the collider stops the triggers from showing the prompt again during the
             // transition.
             GetComponent<Collider2D>().enabled = false;
