@@ -62,6 +62,8 @@ public class Telescope : MonoBehaviour
         }
         else if(slowGameStart && tutorialActive)
         {
+            // The tutorial period starts once.
+            tutorialActive = false;
             ssm.StartTutorial();
             StartCoroutine(TutorialPeriod());
         }
