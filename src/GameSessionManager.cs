@@ -176,7 +176,8 @@ public class GameSessionManager : MonoBehaviour
 
     /// <summary>
     /// Refreshes the labels JankUIBehaviour handed over, in its formats; labels not handed over
-    /// (or gone with their scene) are skipped, and pow is shown only where a FamiliarFollow is out.
+    /// (or gone with their scene) are skipped, and pow is shown through the scene's FamiliarFollow,
+    /// out or not yet (the apartment's familiar waits inactive).
     /// </summary>
     void UpdateUI()
     {
@@ -188,7 +189,7 @@ public class GameSessionManager : MonoBehaviour
         {
             uiLives.text = "<size=24>Lives x</size><b>" + (currentLives - 1) + "</b>" + " <size=19>(" + lifePieces + "/" + defaultLifePieceMax + ")</size>";
         }
-        FamiliarFollow ff = FindObjectOfType<FamiliarFollow>();
+        FamiliarFollow ff = FindObjectOfType<FamiliarFollow>(true);
         if (ff == null)
         {
             return;

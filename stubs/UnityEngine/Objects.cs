@@ -57,6 +57,10 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
 
+        // With includeInactive, components of inactive objects count too, in creation order.
+        public static T FindObjectOfType<T>(bool includeInactive) where T : Object =>
+            GameObject.Live(!includeInactive).SelectMany(g => g.components.Prepend<Object>(g)).OfType<T>().FirstOrDefault();
+
         // Active objects only, in creation order.
         public static T[] FindObjectsOfType<T>() where T : Object =>
             GameObject.Live(true).SelectMany(g => g.components.Prepend<Object>(g)).OfType<T>().ToArray();
