@@ -115,26 +115,8 @@ public class GameSessionManager : MonoBehaviour
     /// </summary>
     public void ChangeStat(string stat, int amount)
     {
-        switch (stat)
-        {
-            case "score":
-                currentScore += amount;
-                break;
-            case "lives":
-                currentLives += amount;
-                break;
-            case "lifePiece":
-                lifePieces += amount;
-                break;
-            case "pow":
-                pow = Mathf.Clamp(pow + amount, 0, powMax);
-                break;
-            default:
-                Debug.LogWarning("Unknown stat: " + stat);
-                break;
-        }
-        CountLifePieces();
-        UpdateUI();
+        int current = stat == "score" ? currentScore : stat == "lives" ? currentLives : stat == "lifePiece" ? lifePieces : stat == "pow" ? pow : 0;
+        ChangeStatInstant(stat, current + amount);
     }
 
     /// <summary>

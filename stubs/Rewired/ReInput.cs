@@ -17,7 +17,7 @@ namespace Rewired
             {
                 if (!playersById.TryGetValue(playerId, out Player player))
                 {
-                    player = new Player(playerId);
+                    player = new Player();
                     playersById[playerId] = player;
                 }
                 return player;
@@ -48,14 +48,6 @@ namespace Rewired
 
         // The last SetVibration call (the host reads it).
         public float vibrationLevel;
-        public float vibrationDuration;
-
-        public Player(int id)
-        {
-            this.id = id;
-        }
-
-        public int id { get; }
 
         // Game side.
 
@@ -90,7 +82,6 @@ namespace Rewired
         public void SetVibration(int motorIndex, float motorLevel, float duration)
         {
             vibrationLevel = motorLevel;
-            vibrationDuration = duration;
         }
 
         // Host side.

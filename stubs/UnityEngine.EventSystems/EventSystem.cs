@@ -3,16 +3,13 @@ namespace UnityEngine.EventSystems
 {
     public class BaseEventData
     {
-        public BaseEventData(EventSystem eventSystem)
-        {
-        }
     }
 
     public class EventSystem : MonoBehaviour
     {
         private static EventSystem s_Current;
 
-        // The enabled scene EventSystem, or else one kept aside, so it is always there.
+        // One kept aside, so it is always there.
         public static EventSystem current
         {
             get
@@ -23,7 +20,6 @@ namespace UnityEngine.EventSystems
                 }
                 return s_Current;
             }
-            set { s_Current = value; }
         }
 
         public GameObject currentSelectedGameObject { get; private set; }
@@ -31,19 +27,6 @@ namespace UnityEngine.EventSystems
         public void SetSelectedGameObject(GameObject selected)
         {
             currentSelectedGameObject = selected;
-        }
-
-        private void OnEnable()
-        {
-            s_Current = this;
-        }
-
-        private void OnDisable()
-        {
-            if (ReferenceEquals(s_Current, this))
-            {
-                s_Current = null;
-            }
         }
     }
 }

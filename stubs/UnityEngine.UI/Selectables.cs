@@ -22,7 +22,7 @@ namespace UnityEngine.UI
     {
     }
 
-    // value kept between minValue and maxValue, as in Unity (changing a bound clamps it again).
+    // value kept between its minimum (0) and maxValue, as in Unity (changing maxValue clamps it again).
     public class Slider : Selectable
     {
         [SerializeField]
@@ -31,12 +31,6 @@ namespace UnityEngine.UI
         private float m_MaxValue = 1f;
         [SerializeField]
         private float m_Value = 0f;
-
-        public float minValue
-        {
-            get { return m_MinValue; }
-            set { m_MinValue = value; m_Value = Mathf.Clamp(m_Value, m_MinValue, m_MaxValue); }
-        }
 
         public float maxValue
         {

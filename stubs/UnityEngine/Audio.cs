@@ -8,11 +8,9 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f;
 
         // The last PlayOneShot call (the host reads it; not copied by Instantiate).
         public AudioClip lastOneShot { get; private set; }
-        public float lastOneShotVolume { get; private set; }
 
         // Play state is not copied by Instantiate (a copy starts silent).
         private bool playing;
@@ -39,17 +37,6 @@ namespace UnityEngine
             }
         }
 
-        public void UnPause()
-        {
-            paused = false;
-        }
-
-        public void Stop()
-        {
-            playing = false;
-            paused = false;
-        }
-
         public void PlayOneShot(AudioClip clip)
         {
             PlayOneShot(clip, 1f);
@@ -58,7 +45,6 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip clip, float volumeScale)
         {
             lastOneShot = clip;
-            lastOneShotVolume = volumeScale;
         }
     }
 }

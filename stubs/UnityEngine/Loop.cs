@@ -128,7 +128,6 @@ namespace UnityEngine
             activeScene = pendingScene = -1;
             Time.timeScale = 1f;
             Time.deltaTime = 0f;
-            Time.fixedDeltaTime = FrameTime;
             PlayerPrefs.DeleteAll();
             Screen.fullScreen = true;
             QualitySettings.SetQualityLevel(QualitySettings.DefaultLevel);
@@ -508,7 +507,6 @@ namespace UnityEngine
         public static float time => (float)EngineHost.now;
         public static float deltaTime { get; internal set; }
         public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = EngineHost.FrameTime;
     }
 }
 

@@ -50,8 +50,6 @@ namespace UnityEngine
 
         public void StopCoroutine(IEnumerator routine) => StopWhere(c => ReferenceEquals(c.routine, routine));
 
-        public void StopCoroutine(Coroutine routine) => StopWhere(c => ReferenceEquals(c, routine));
-
         public void StopAllCoroutines() => StopWhere(c => true);
 
         private void StopWhere(Predicate<Coroutine> match)

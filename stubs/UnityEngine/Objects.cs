@@ -39,9 +39,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
             Cloner.Clone(original, null, true, position, rotation);
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
-            Cloner.Clone(original, parent, true, position, rotation);
-
         // At the end of the frame, after t seconds of game time.
         public static void Destroy(Object obj, float t = 0f) => EngineHost.QueueDestroy(obj, t);
 
@@ -72,8 +69,6 @@ namespace UnityEngine
         internal Transform transformField;
         internal bool activeSelfField = true;
         internal bool kept;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name) : this(name, Type.EmptyTypes) { }
 
@@ -115,8 +110,6 @@ namespace UnityEngine
                 EngineHost.ActivationChanged(this, !was);
             }
         }
-
-        public bool CompareTag(string tag) => this.tag == tag;
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
@@ -162,8 +155,6 @@ namespace UnityEngine
             : g.components.OfType<T>().Concat(g.transformField.children.SelectMany(c => InChildren<T>(c.go)));
 
         // Calls the method on every MonoBehaviour of the object (UI clicks and animation events).
-        public void SendMessage(string methodName) => EngineHost.SendMessage(this, methodName, null);
-
         public void SendMessage(string methodName, object value) => EngineHost.SendMessage(this, methodName, value);
 
         // Active objects only.
@@ -186,14 +177,12 @@ namespace UnityEngine
         public Transform transform => go?.transformField;
 
         public override string name { get => go is null ? base.name : go.name; set => go.name = value; }
-        public string tag { get => go.tag; set => go.tag = value; }
+        public string tag { get => go.tag; }
 
         public bool CompareTag(string tag) => go.tag == tag;
         public T GetComponent<T>() => go.GetComponent<T>();
         public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
-        public void SendMessage(string methodName) => go.SendMessage(methodName);
-        public void SendMessage(string methodName, object value) => go.SendMessage(methodName, value);
     }
 
     public class Behaviour : Component
@@ -217,7 +206,5 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled => m_Enabled && !(go is null) && go.activeInHierarchy;
     }
 }

@@ -19,7 +19,6 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX;
 
         // The material in the slot (shared with copies, as in Unity).
         public Material sharedMaterial;
@@ -38,11 +37,6 @@ namespace UnityEngine
                     sharedMaterial = ownMaterial;
                 }
                 return ownMaterial;
-            }
-            set
-            {
-                sharedMaterial = value;
-                ownMaterial = value;
             }
         }
     }
@@ -95,7 +89,7 @@ namespace UnityEngine
         public bool enableEmission = true;
     }
 
-    // Parameters only (no state machine): a set trigger reads true until ResetTrigger.
+    // Parameters only (no state machine): a set trigger reads true from then on.
     public class Animator : Behaviour
     {
         private readonly Dictionary<string, bool> parameters = new Dictionary<string, bool>();
@@ -103,11 +97,6 @@ namespace UnityEngine
         public void SetTrigger(string name)
         {
             parameters[name] = true;
-        }
-
-        public void ResetTrigger(string name)
-        {
-            parameters[name] = false;
         }
 
         public void SetBool(string name, bool value)
