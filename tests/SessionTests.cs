@@ -127,4 +127,17 @@ public class SessionTests : GameTest
         Assert.Empty(GameObject.FindGameObjectsWithTag("Enemy"));
         Assert.Equal(0, Bullets());
     }
+
+    [Fact]
+    public void HighScoreTableTakesTheRunInItsPlace()
+    {
+        Stage();
+        PlayerPrefs.SetInt("HighScore0", 5000);
+        PlayerPrefs.SetInt("HighScore1", 3000);
+        Gsm.ChangeStatInstant("score", 3000);
+        Play("send \"Stage Clear Score Process\" SetPlayerPrefsScores");
+        Gsm.ChangeStatInstant("score", 4000);
+        Play("send \"Stage Clear Score Process\" SetPlayerPrefsScores");
+        Assert.Equal(new[] { 5000, 4000, 3000, 3000, 0 }, Enumerable.Range(0, 5).Select(i => PlayerPrefs.GetInt("HighScore" + i)));
+    }
 }
