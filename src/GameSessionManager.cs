@@ -91,10 +91,16 @@ public class GameSessionManager : MonoBehaviour
         kept.uiPowSlider = null;
         kept.spawnedItems.RemoveAll(i => i == null);
         kept.spawnedEnemies.RemoveAll(e => e == null);
-        kept.bombActive = false;
-        kept.isBossFightActive = false;
-        kept.isDialogActive = false;
-        kept.isPaused = false;
+        kept.ClearSceneFlags();
+    }
+
+    //A dialogue, a boss fight, a bomb or a pause ends with its scene or run
+    void ClearSceneFlags()
+    {
+        bombActive = false;
+        isBossFightActive = false;
+        isDialogActive = false;
+        isPaused = false;
         Time.timeScale = 1f;
     }
 
@@ -394,8 +400,7 @@ public class GameSessionManager : MonoBehaviour
     /// </summary>
     public void RestartGame()
     {
-        ResetRun();
-        SceneManager.LoadScene(0);
+        WakeUp();
     }
 
     //Settings such as vibratingAllowed are kept
@@ -405,12 +410,8 @@ public class GameSessionManager : MonoBehaviour
         currentLives = defaultLives;
         lifePieces = 0;
         pow = 0;
-        bombActive = false;
-        isBossFightActive = false;
-        isDialogActive = false;
         apartment = false;
-        isPaused = false;
-        Time.timeScale = 1f;
+        ClearSceneFlags();
         spawnedItems.Clear();
         spawnedEnemies.Clear();
     }
