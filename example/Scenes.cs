@@ -352,7 +352,8 @@ public static class Scenes
     }
 
     /// <summary>
-    /// An enemy body: tagged Enemy on the enemy layer, with its hitbox, sprite and drops.
+    /// An enemy body: tagged Enemy on the enemy layer, with its hitbox, sprite and drops, and a child
+    /// tagged Hurt that takes a life from the ship on touch.
     /// </summary>
     static EnemyBehaviour Enemy(string name, Transform parent, Common c, float x = 0f, float y = 0f)
     {
@@ -360,6 +361,9 @@ public static class Scenes
         go.layer = EnemyLayer;
         Circle(go, 0.6f);
         Add<SpriteRenderer>(go);
+        GameObject hurt = Obj("Hurtbox", go.transform, 0f, 0f, "Hurt");
+        Circle(hurt, 0.6f);
+        Add<HurtToPlayer>(hurt);
         EnemyBehaviour eB = Add<EnemyBehaviour>(go);
         eB.deathFx = c.deathFx;
         eB.deathFxNonPooled = c.explosion;
@@ -535,7 +539,7 @@ public static class Scenes
         computer.creditBalance = Label("Credit Balance", screen);
         computer.tipsDialogue = new[] { 14, 15, 16 };
 
-        GameObject edge = Obj("Room Edge", null, -7f, -2f);
+        GameObject edge = Obj("Room Edge", null, 9.5f, -2f);
         Box(edge, 0.5f, 3f);
         Add<InNOut>(edge).ssm = ssm;
 
@@ -546,7 +550,7 @@ public static class Scenes
         Add<SomebodysWatchingMe>(portrait);
         Add<TrackTarget>(Obj("Portrait Eyes", portrait.transform)).zMod = 90f;
 
-        GameObject drone = Obj("Drone", ssm.outer.transform, -10f, 2f);
+        GameObject drone = Obj("Drone", ssm.outer.transform, 12f, 2f);
         Add<NPCMovement>(drone);
     }
 
@@ -576,7 +580,6 @@ public static class Scenes
         curfew.spawns = new[] { RailShip("Embiggened Ship One", c, PlayMode.Linear, false), RailShip("Embiggened Ship Two", c, PlayMode.Catmull, true), paramookA, paramookB, paramookC };
         EnemyBehaviour core = Enemy("Curfew Core", curfewGo.transform, c, 0f, 3f);
         core.defaultHealth = 300;
-        core.enemyParentObject = core.gameObject;
         curfew.eB = core;
 
         GameObject drip = Prefab("Drip Wave");

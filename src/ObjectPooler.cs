@@ -38,8 +38,9 @@ public class ObjectPooler : MonoBehaviour
     }
 
     /// <summary>
-    /// Takes the next copy of the tag's pool (deactivated first if still out), places it and
-    /// re-enables it. An unknown tag gives a warning and null; a pool with no copy left gives null.
+    /// Takes the next copy of the tag's pool (deactivated first if still out), places it free of
+    /// the parent its last spawn gave it and re-enables it. An unknown tag gives a warning and
+    /// null; a pool with no copy left gives null.
     /// </summary>
     public GameObject SpawnFromPool(string tag, Vector3 position, Quaternion rotation)
     {
@@ -65,6 +66,7 @@ public class ObjectPooler : MonoBehaviour
         {
             objectToSpawn.SetActive(false);
         }
+        objectToSpawn.transform.SetParent(null);
         objectToSpawn.transform.position = position;
         objectToSpawn.transform.rotation = rotation;
         objectToSpawn.SetActive(true);

@@ -139,10 +139,20 @@ public class ApartmentTests : GameTest
     public void TheRoomEdgeShowsTheOuterAreaFromTheLeftAndHidesItFromTheRight()
     {
         Apartment();
-        Play("put Lumiette -7.3 -2", "wait 0.04");
+        WalkLumiette(8f, 11f);
         Assert.True(Active("Outer"));
-        Play("put Lumiette -9 -2", "wait 0.04", "put Lumiette -6.8 -2", "wait 0.04");
+        WalkLumiette(11f, 8f);
         Assert.False(Active("Outer"));
+    }
+
+    // In steps of 0.2, one each 0.1 s.
+    void WalkLumiette(float from, float to)
+    {
+        float step = Math.Sign(to - from) * 0.2f;
+        for (int i = 0; i <= Math.Round((to - from) / step); i++)
+        {
+            Play(FormattableString.Invariant($"put Lumiette {from + step * i} -2"), "wait 0.1");
+        }
     }
 
     [Fact]

@@ -116,16 +116,18 @@ public class SessionTests : GameTest
     }
 
     [Fact]
-    public void DisablingCurfewEnforcersClearsEnemiesAndBullets()
+    public void KillingTheCurfewCoreEndsTheWaveAndClearsEnemiesAndBullets()
     {
         Stage();
-        Play("wait 2.2");
-        Assert.NotEmpty(GameObject.FindGameObjectsWithTag("Enemy"));
+        Play("wait 9.4");
+        Assert.NotNull(Find("Embiggened Ship Two(Clone)"));
         Assert.NotEqual(0, Bullets());
-        Get<CurfewEnforcers>("Curfew Enforcers").enabled = false;
-        Play("wait 0.02");
+        Play("send \"Curfew Enforcers\" DealDamage 300", "wait 0.2");
+        Assert.Null(Find("Curfew Enforcers"));
         Assert.Empty(GameObject.FindGameObjectsWithTag("Enemy"));
         Assert.Equal(0, Bullets());
+        Play("wait 4");
+        Assert.Empty(GameObject.FindGameObjectsWithTag("Enemy"));
     }
 
     [Fact]

@@ -37,6 +37,16 @@ public class ShipTests : GameTest
     }
 
     [Fact]
+    public void MainShotReusedAfterTheFamiliarFiredItFliesFromTheMuzzleAtTheClampedAngle()
+    {
+        Stage();
+        Play("hold Focus", "hold \"Travis Scott\"", "wait 3", "release Focus", "release \"Travis Scott\"", "axis \"Aim Horizontal\" -1", "wait 0.08");
+        Transform shot = Assert.Single(MainShots()).transform;
+        Assert.Equal(45f, shot.eulerAngles.z, 3);
+        Near(Find("Main Turret").transform.position + shot.up * 2.4f, shot.position);
+    }
+
+    [Fact]
     public void ShotHittingAnEnemyAddsToChainSpawnsHitFxAndGoesBackToPool()
     {
         Stage();
@@ -113,7 +123,7 @@ public class ShipTests : GameTest
         Assert.Equal(2, Gsm.currentLives);
         Assert.Equal(0f, ChainBehaviour.cB.chain);
         Assert.Contains("Chain Popup Text: Chain broken", log.ToString());
-        Assert.Equal(2, Object.FindObjectsOfType<HurtToPlayer>().Length);
+        Assert.Equal(2, Object.FindObjectsOfType<HurtToPlayer>().Count(h => h.isBullet));
         Assert.Equal(2, Count("POCPoof(Clone)"));
         Play("put \"Bullet 2\" 0 -6", "wait 0.02");
         Assert.Equal(2, Gsm.currentLives);
@@ -122,6 +132,17 @@ public class ShipTests : GameTest
         Play("wait 2.5", Lom + "SpawnPrefab 2", "put \"Bullet 0\" 0 -6", "wait 0.04");
         Assert.Equal(0, SceneManager.GetActiveScene().buildIndex);
         Assert.Equal(3, Gsm.currentLives);
+    }
+
+    [Fact]
+    public void TouchingAnEnemyTakesALifeOnceWhileInvulnerableAndTheEnemyStays()
+    {
+        Stage();
+        Play("wait 1.5", "put Mook 0 -6", "wait 0.02");
+        Assert.Equal(2, Gsm.currentLives);
+        Play("put Mook 0 0", "wait 0.02", "put Mook 0 -6", "wait 0.02");
+        Assert.Equal(2, Gsm.currentLives);
+        Assert.True(Find("Mook").activeInHierarchy);
     }
 
     [Fact]

@@ -85,7 +85,7 @@ public class StageTests : GameTest
         Assert.True(anim.GetBool("mookAttack"));
         Play("put \"Lumiette Ship\" -8 -6", "wait 0.02", "send Mook ShootTheBullet");
         Assert.Equal(-1f, mook.transform.localScale.x);
-        Assert.Equal("Spray Pattern(Clone)", mook.transform.GetChild(0).name);
+        Assert.NotNull(mook.transform.Find("Spray Pattern(Clone)"));
     }
 
     [Fact]
@@ -131,7 +131,7 @@ public class StageTests : GameTest
         Assert.Equal(1f, ChainBehaviour.cB.chain);
         Assert.Equal("", label.text);
         Play(Manager + "SpawnPrefab 0", "put \"Lumiette Ship\" -2 -6", "hold \"Travis Scott\"", "wait 1.6", "release \"Travis Scott\"", "wait 0.5");
-        Assert.Equal(2.2f, ChainBehaviour.cB.chain, 4);
+        Assert.Equal(1.8f, ChainBehaviour.cB.chain, 4);
         Assert.Equal("2<size=5><color=#fffffff>Chain</color></size>", label.text);
         Assert.Equal(1000, Gsm.currentScore);
         Play("wait 3");
@@ -230,8 +230,8 @@ public class StageTests : GameTest
             Play("wait 0.02");
             seen.Add(Find("Drone").transform.position);
         }
-        Assert.Equal(-11.5f, seen.Min(p => p.x), 2);
-        Assert.Equal(-8.5f, seen.Max(p => p.x), 2);
+        Assert.Equal(10.5f, seen.Min(p => p.x), 2);
+        Assert.Equal(13.5f, seen.Max(p => p.x), 2);
         Assert.All(seen, p => Assert.Equal(2f, p.y));
     }
 
