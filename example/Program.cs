@@ -14,6 +14,7 @@ public static class Program
     public static void Main()
     {
         Scenes.Register();
+        PlayerPrefs.Load();
         EngineHost.LoadScene(0);
         Commands commands = new Commands(Console.Out);
         string line;
@@ -21,6 +22,7 @@ public static class Program
         {
             commands.Execute(line);
         }
+        PlayerPrefs.Save();
     }
 }
 

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Cinemachine;
 using Rewired;
@@ -125,6 +126,23 @@ public class ApartmentTests : GameTest
         Play("send Computer ResetData");
         Assert.False(PlayerPrefs.HasKey("UnityGraphicsQuality"));
         Assert.True(EngineHost.QuitRequested);
+    }
+
+    [Fact]
+    public void TheComputerShowsTheSavedGraphicsQualityAfterARestartUntilResetData()
+    {
+        string set = StartAgain("send Computer SetGraphics");
+        Assert.Equal(set, StartAgain("send Computer ResetData"));
+        Assert.Equal("Graphics Quality (0/5)", StartAgain());
+    }
+
+    // The game started afresh, as the example starts it, on these lines; then the computer's label.
+    string StartAgain(params string[] lines)
+    {
+        EngineHost.Reset();
+        Console.SetIn(new StringReader(string.Join("\n", lines.Prepend("wait 0.1"))));
+        Program.Main();
+        return Text("Graphics Quality");
     }
 
     [Fact]

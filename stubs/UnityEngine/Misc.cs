@@ -14,10 +14,12 @@ namespace UnityEngine
         public static void Quit() => EngineHost.QuitRequested = true;
     }
 
-    // In memory for the run.
+    // Kept from one start to the next in PlayerPrefs.json beside the program: the host loads it
+    // when the game starts and saves it when the game ends or quits.
     public static class PlayerPrefs
     {
         private static readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        private static readonly string file = Path.Combine(AppContext.BaseDirectory, "PlayerPrefs.json");
 
         public static int GetInt(string key, int defaultValue = 0) =>
             values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
@@ -29,6 +31,19 @@ namespace UnityEngine
         public static void SetString(string key, string value) => values[key] = value;
         public static bool HasKey(string key) => values.ContainsKey(key);
         public static void DeleteAll() => values.Clear();
+        public static void Save() => File.WriteAllText(file, JsonSerializer.Serialize(values));
+
+        public static void Load()
+        {
+            values.Clear();
+            if (File.Exists(file))
+            {
+                foreach (KeyValuePair<string, JsonElement> v in JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(file)))
+                {
+                    values[v.Key] = v.Value.ValueKind == JsonValueKind.Number ? v.Value.GetInt32() : v.Value.GetString();
+                }
+            }
+        }
     }
 
     public static class JsonUtility
