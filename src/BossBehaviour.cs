@@ -70,10 +70,7 @@ public class BossBehaviour : MonoBehaviour
     {
         foreach (Collider2D c in hitboxes)
         {
-            if (c != null)
-            {
-                c.enabled = on;
-            }
+            c.enabled = on;
         }
     }
 

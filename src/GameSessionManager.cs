@@ -155,7 +155,7 @@ public class GameSessionManager : MonoBehaviour
     //Each full set of defaultLifePieceMax pieces becomes a life
     void CountLifePieces()
     {
-        while (defaultLifePieceMax > 0 && lifePieces >= defaultLifePieceMax)
+        while (lifePieces >= defaultLifePieceMax)
         {
             lifePieces -= defaultLifePieceMax;
             currentLives++;
@@ -301,11 +301,7 @@ public class GameSessionManager : MonoBehaviour
         Transform canvas = GameObject.Find("Canvas").transform;
         spawnedDialogue = Instantiate(dialogueBox, canvas);
         isDialogActive = true;
-        GameObject bars = GameObject.Find("CinematicBars");
-        if (bars != null)
-        {
-            bars.GetComponent<CinematicBars>().Show(169f, 0.3f);
-        }
+        GameObject.Find("CinematicBars").GetComponent<CinematicBars>().Show(169f, 0.3f);
     }
 
     /// <summary>
@@ -313,10 +309,6 @@ public class GameSessionManager : MonoBehaviour
     /// </summary>
     public void SetDialogue(int index)
     {
-        if (spawnedDialogue == null)
-        {
-            return;
-        }
         Dialogue d = GetComponent<JsonHelper>().DialoguesList.Dialogue[index];
         DialogueJank box = spawnedDialogue.GetComponentInChildren<DialogueJank>();
         box.speakerUguu.text = d.Speaker;
@@ -337,11 +329,7 @@ public class GameSessionManager : MonoBehaviour
         {
             return;
         }
-        GameObject bars = GameObject.Find("CinematicBars");
-        if (bars != null)
-        {
-            bars.GetComponent<CinematicBars>().Hide(0.3f);
-        }
+        GameObject.Find("CinematicBars").GetComponent<CinematicBars>().Hide(0.3f);
         isDialogActive = false;
     }
 
@@ -359,11 +347,6 @@ public class GameSessionManager : MonoBehaviour
 
     public void PlayAudioClip(int index, float volume)
     {
-        // A clip the scene didn't give is skipped.
-        if (clips == null || index < 0 || index >= clips.Length)
-        {
-            return;
-        }
         aS.PlayOneShot(clips[index], volume);
     }
 

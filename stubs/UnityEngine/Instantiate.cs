@@ -22,17 +22,13 @@ namespace UnityEngine
                 throw new ArgumentException("The Object you want to instantiate is null.");
             }
             GameObject src = original as GameObject ?? (original as Component)?.gameObject;
-            if (src is null)
-            {
-                throw new NotSupportedException("Instantiate copies GameObjects and components only.");
-            }
             Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             List<Component> sources = new List<Component>();
             GameObject copy = CopyTree(src, map, sources);
             foreach (Component c in sources)
             {
-                CopyFields(c, map[c], map, 0);
-                Fill(map[c], 0);
+                CopyFields(c, map[c], map);
+                Fill(map[c]);
             }
             copy.name = src.name + "(Clone)";
             Transform t = copy.transform;
@@ -81,11 +77,11 @@ namespace UnityEngine
             return g;
         }
 
-        private static void CopyFields(object src, object dst, Dictionary<Object, Object> map, int depth)
+        private static void CopyFields(object src, object dst, Dictionary<Object, Object> map)
         {
             foreach (FieldInfo f in SerializedFields(src.GetType()))
             {
-                object v = CopyValue(f.GetValue(src), map, depth);
+                object v = CopyValue(f.GetValue(src), map);
                 if (v != Skip)
                 {
                     f.SetValue(dst, v);
@@ -93,7 +89,7 @@ namespace UnityEngine
             }
         }
 
-        private static object CopyValue(object v, Dictionary<Object, Object> map, int depth)
+        private static object CopyValue(object v, Dictionary<Object, Object> map)
         {
             if (v is null)
             {
@@ -108,17 +104,13 @@ namespace UnityEngine
             {
                 return v;
             }
-            if (depth > 10)
-            {
-                return Skip;
-            }
             bool isList = t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
             if (v is IList items && (isList || t.IsArray && t.GetArrayRank() == 1))
             {
                 IList copy = isList ? (IList)Activator.CreateInstance(t) : Array.CreateInstance(t.GetElementType(), items.Count);
                 for (int i = 0; i < items.Count; i++)
                 {
-                    object e = CopyValue(items[i], map, depth + 1);
+                    object e = CopyValue(items[i], map);
                     if (isList)
                     {
                         copy.Add(e == Skip ? null : e);
@@ -133,7 +125,7 @@ namespace UnityEngine
             if (IsSerializableClass(t))
             {
                 object copy = New(t);
-                CopyFields(v, copy, map, depth + 1);
+                CopyFields(v, copy, map);
                 return copy;
             }
             return Skip;
@@ -152,12 +144,8 @@ namespace UnityEngine
         // As Unity's serializer leaves them: serialized strings, arrays, lists and [Serializable] class
         // fields are never null ("", empty, a new instance). Run on added components, on the objects of a
         // built scene (they stand for a scene file) and on copies.
-        internal static void Fill(object o, int depth)
+        internal static void Fill(object o)
         {
-            if (depth > 10)
-            {
-                return;
-            }
             foreach (FieldInfo f in SerializedFields(o.GetType()))
             {
                 Type t = f.FieldType;
@@ -167,7 +155,7 @@ namespace UnityEngine
                     v = t == typeof(string) ? ""
                         : t.IsArray && t.GetArrayRank() == 1 ? Array.CreateInstance(t.GetElementType(), 0)
                         : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? Activator.CreateInstance(t)
-                        : IsSerializableClass(t) && depth < 10 ? New(t)
+                        : IsSerializableClass(t) ? New(t)
                         : null;
                     if (v is null)
                     {
@@ -177,7 +165,7 @@ namespace UnityEngine
                 }
                 if (IsSerializableClass(v.GetType()))
                 {
-                    Fill(v, depth + 1);
+                    Fill(v);
                 }
                 else if (v is IList list && !(v is Object))
                 {
@@ -185,7 +173,7 @@ namespace UnityEngine
                     {
                         if (!(item is null) && IsSerializableClass(item.GetType()))
                         {
-                            Fill(item, depth + 1);
+                            Fill(item);
                         }
                     }
                 }

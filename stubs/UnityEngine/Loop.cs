@@ -18,7 +18,6 @@ namespace UnityEngine
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static readonly List<Collider2D> colliders = new List<Collider2D>();
-        internal static readonly List<Rigidbody2D> bodies = new List<Rigidbody2D>();
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
         private static readonly List<InvokeCall> invokes = new List<InvokeCall>();
         private static readonly List<(Object obj, double due)> destroys = new List<(Object, double)>();
@@ -87,7 +86,7 @@ namespace UnityEngine
             if (scale > 0f)
             {
                 Broadcast("FixedUpdate");
-                Physics2D.Simulate(Time.deltaTime);
+                Physics2D.Simulate();
                 Resume(Coroutine.Wait.FixedUpdate);
             }
             Broadcast("Update");
@@ -117,7 +116,7 @@ namespace UnityEngine
                 g.destroyed = true;
                 g.components.ForEach(c => c.destroyed = true);
             }
-            IList[] lists = { objects, behaviours, colliders, bodies, coroutines, invokes, destroys, pendingStarts, Physics2D.pairs, GuiLabels };
+            IList[] lists = { objects, behaviours, colliders, coroutines, invokes, destroys, pendingStarts, Physics2D.pairs, GuiLabels };
             foreach (IList list in lists)
             {
                 list.Clear();
@@ -160,7 +159,7 @@ namespace UnityEngine
             // The built objects stand for a scene file: their serialized fields are filled in.
             foreach (Component c in objects.Skip(first).SelectMany(g => g.components))
             {
-                Cloner.Fill(c, 0);
+                Cloner.Fill(c);
             }
             foreach (GameObject g in objects.ToArray())
             {
@@ -174,13 +173,12 @@ namespace UnityEngine
             objects.RemoveAll(g => g.destroyed);
             behaviours.RemoveAll(b => b.destroyed);
             colliders.RemoveAll(c => c.destroyed);
-            bodies.RemoveAll(b => b.destroyed);
             coroutines.RemoveAll(c => c.stopped);
             invokes.RemoveAll(c => c.cancelled);
         }
 
         internal static void Register(Component c) =>
-            (c is MonoBehaviour ? behaviours : c is Collider2D ? colliders : c is Rigidbody2D ? bodies : (IList)null)?.Add(c);
+            (c is MonoBehaviour ? behaviours : c is Collider2D ? colliders : (IList)null)?.Add(c);
 
         // ---- lifecycle ----
 

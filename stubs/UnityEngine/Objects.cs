@@ -120,7 +120,7 @@ namespace UnityEngine
                 return transformField;
             }
             Component c = (Component)Activator.CreateInstance(type, true);
-            Cloner.Fill(c, 0);
+            Cloner.Fill(c);
             Attach(c);
             if (c is MonoBehaviour b)
             {

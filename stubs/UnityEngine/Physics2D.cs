@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): plain, only what the game scripts, the example and the tests call.
-// Physics 2D: circle and box colliders (axis-aligned), trigger messages, velocity, OverlapCircleNonAlloc.
+// Physics 2D: circle and box colliders (axis-aligned), trigger messages, OverlapCircleNonAlloc.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,15 +9,12 @@ namespace UnityEngine
     public class Collider2D : Behaviour
     {
         public bool isTrigger;
-        public Vector2 offset;
 
-        // Centre in the world: the transform's position plus the offset scaled by the lossy scale.
+        // Centre in the world: the transform's position.
         internal Vector2 Center()
         {
-            Transform t = transform;
-            Vector3 p = t.position;
-            Vector3 s = t.lossyScale;
-            return new Vector2(p.x + offset.x * s.x, p.y + offset.y * s.y);
+            Vector3 p = transform.position;
+            return new Vector2(p.x, p.y);
         }
 
         // Radius in the world for a circle, below 0 for a box.
@@ -62,7 +59,7 @@ namespace UnityEngine
         FreezeAll = FreezePosition | FreezeRotation,
     }
 
-    // Moves by its velocity in the physics step (no gravity, no collisions).
+    // Keeps its constraints and velocity (the game only reads the velocity).
     public class Rigidbody2D : Component
     {
         public RigidbodyConstraints2D constraints;
@@ -84,20 +81,10 @@ namespace UnityEngine
         // Pairs touching after the last step, the earlier-made collider first.
         internal static readonly List<(Collider2D a, Collider2D b)> pairs = new List<(Collider2D, Collider2D)>();
 
-        // The physics step: velocities, then trigger exits and enters. A pair needs a trigger on one
-        // side, two objects, and not one rigidbody for both (no rigidbody at all is fine here).
-        internal static void Simulate(float dt)
+        // The physics step: trigger exits and enters. A pair needs a trigger on one side, two
+        // objects, and not one rigidbody for both (no rigidbody at all is fine here).
+        internal static void Simulate()
         {
-            foreach (Rigidbody2D rb in EngineHost.bodies.Where(b => !b.destroyed && b.gameObject.activeInHierarchy).ToArray())
-            {
-                Vector2 v = rb.velocity;
-                bool fx = (rb.constraints & RigidbodyConstraints2D.FreezePositionX) != 0 || v.x == 0f;
-                bool fy = (rb.constraints & RigidbodyConstraints2D.FreezePositionY) != 0 || v.y == 0f;
-                if (!fx || !fy)
-                {
-                    rb.transform.position += new Vector3(fx ? 0f : v.x * dt, fy ? 0f : v.y * dt, 0f);
-                }
-            }
             var live = EngineHost.colliders.Where(c => c.Live)
                 .Select(c => (c, at: c.Center(), r: c.WorldRadius(), half: c.WorldHalfSize(), body: Body(c.transform))).ToArray();
             List<(Collider2D, Collider2D)> touching = new List<(Collider2D, Collider2D)>();
