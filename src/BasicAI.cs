@@ -12,6 +12,8 @@ public class BasicAI : MonoBehaviour
     public bool repeat;
     public float start, delay;
     public float startRng, delayRng;
+    // start and delay as set, so the jitter of one enable doesn't add up over the next ones.
+    private float setStart, setDelay;
     public float lifeTime = 0.69f;
     private GameSessionManager gsm;
 
@@ -31,6 +33,8 @@ public class BasicAI : MonoBehaviour
         {
             gsm = GameObject.FindWithTag("GameSessionManager").GetComponent<GameSessionManager>();
         }
+        setStart = start;
+        setDelay = delay;
     }
 
     private void OnEnable()
@@ -59,8 +63,8 @@ public class BasicAI : MonoBehaviour
     public void ExecutePattern()
     {
         //reference uses static values, i use delta modifiers for ushs
-        start = start + Random.Range(-startRng, startRng);
-        delay = delay + Random.Range(-delayRng, delayRng);
+        start = setStart + Random.Range(-startRng, startRng);
+        delay = setDelay + Random.Range(-delayRng, delayRng);
 
         if (pattern == null)
         {

@@ -74,7 +74,7 @@ public class ChainBehaviour : MonoBehaviour
         if ( chain > 1 )
         {
             chainSlider.value = chainSliderMax;
-            chainLabel.text = chain.ToString("F0") + "<size=5><color=#fffffff>Chain</color></size>";
+            chainLabel.text = chain.ToString("F0") + "<size=5><color=#ffffff>Chain</color></size>";
         }
     }
     

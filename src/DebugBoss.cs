@@ -96,10 +96,13 @@ public class DebugBoss : MonoBehaviour
             StartCoroutine(Move(transform.position, spawnPos, 0.42f));
         }
 
+        // The phases were started by name, so they are stopped by name; aiActive is cleared so
+        // the phase starts afresh when it is active again.
         if (gsm.isBossFightActive == false || pB.phaseActive == false)
         {
-            StopCoroutine(PhaseOne());
-            StopCoroutine(PhaseTwo());
+            StopCoroutine("PhaseOne");
+            StopCoroutine("PhaseTwo");
+            aiActive = false;
             gsm.DestroyPatterns(true);
             return;
         }
@@ -204,7 +207,8 @@ public class DebugBoss : MonoBehaviour
         ShootTheBullet(patterns.Pattern[3].patternPrefab, patterns.Pattern[3].bulletSource);
         StartCoroutine(Move(transform.position, phaseTwoNodes[0].position, 0.88f));
         yield return new WaitForSeconds(0.88f);
-        StartCoroutine(Move(transform.position, phaseTwoNodes[1].position, 4.20f));
+        // Its waits before the next move add up to 3.69 s, so this move takes no longer.
+        StartCoroutine(Move(transform.position, phaseTwoNodes[1].position, 3.69f));
         yield return new WaitForSeconds(2.69f);
         ShootTheBullet(patterns.Pattern[3].patternPrefab, patterns.Pattern[3].bulletSource);
         ShootTheBullet(patterns.Pattern[4].patternPrefab, patterns.Pattern[4].bulletSource);

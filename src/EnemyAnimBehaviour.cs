@@ -74,11 +74,12 @@ public class EnemyAnimBehaviour : MonoBehaviour
     
     void FixedUpdate()
     {
-        // While a bomb is active, the repeating attack is cancelled and restarted 2.69 s later by
-        // DelayedIrenicus.
+        // While a bomb is active, the repeating attack is cancelled; DelayedIrenicus, started
+        // afresh each step, restarts it once, 2.69 s after the bomb's last step.
         if (repeatAnim && gsm.bombActive)
         {
             CancelInvoke();
+            StopCoroutine("DelayedIrenicus");
             StartCoroutine("DelayedIrenicus");
         }
         if (target != null)

@@ -41,8 +41,9 @@ public class JukeboxMenu : MonoBehaviour
 
     void Update()
     {
-        // Read in Update because GetButtonDown lasts only one frame; FixedUpdate acts on it.
-        playerAccept = player.GetButtonDown("UI Accept");
+        // Read in Update because GetButtonDown lasts only one frame; the press is kept until
+        // FixedUpdate acts on it. None runs while time stands still, so a press then is not kept.
+        playerAccept |= player.GetButtonDown("UI Accept") && Time.timeScale > 0;
     }
 
     void FixedUpdate()
@@ -58,6 +59,7 @@ public class JukeboxMenu : MonoBehaviour
             cyclingTrack = true;
             StartCoroutine(PlayRandomSong());
         }
+        playerAccept = false;
     }
 
     void UnlockSongs()

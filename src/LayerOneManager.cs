@@ -37,17 +37,19 @@ public class LayerOneManager : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // Input is read in Update because GetButtonDown holds only for one frame; FixedUpdate then
-        // acts on it.
-        stagePaused = player.GetButtonDown("UI Start");
+        // Input is read in Update because GetButtonDown holds only for one frame; the press is kept
+        // until FixedUpdate acts on it. None runs while time stands still, so a press then is not
+        // kept.
+        stagePaused |= player.GetButtonDown("UI Start") && Time.timeScale > 0;
     }
 
     void FixedUpdate()
     {
         if(stagePaused)
         {
-            // Needs an object named "Canvas" in the scene; a new pause menu is instantiated each
-            // time the flag is set.
+            stagePaused = false;
+            // Needs an object named "Canvas" in the scene; a new pause menu is instantiated for
+            // each press.
             Transform canvasLoc = GameObject.Find("Canvas").transform;
             Instantiate(pausePrefab,canvasLoc);
         }

@@ -36,6 +36,8 @@ public class Mover : MonoBehaviour {
     /// lifeTime: pooled objects are deactivated, others are destroyed along with their rail.
     /// </summary>
     void Startup() {
+        // The fallback is needed here already: the removal below uses objToMove.
+        if (objToMove == null) objToMove = this.transform;
         bool b = true;
         var a = isGoingToDie;
         if(!a) {
@@ -54,6 +56,10 @@ public class Mover : MonoBehaviour {
 
     IEnumerator DelayedIrenicus() {
         yield return new WaitForSeconds(lifeTime);
+        // Put back at the rail's start, so the pool's next use rides it again.
+        isCompleted = false;
+        currentSeg = 0;
+        transition = 0;
         rail.gameObject.SetActive(false);
         objToMove.gameObject.SetActive(false);
     }

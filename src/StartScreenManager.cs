@@ -132,10 +132,12 @@ public class StartScreenManager : MonoBehaviour
         {
             return;
         }
+        // Presses are kept until the next FixedUpdate acts on them. None runs while time stands
+        // still, so presses made then are not kept.
         if ( ampleTime )
         {
             playerStart = player.GetAnyButtonDown();
-            playerAccept = player.GetButtonDown("Accept");
+            playerAccept |= player.GetButtonDown("Accept") && Time.timeScale > 0;
         }
         // introTransitionActive is never cleared, so the intro coroutine starts at most once.
         if ( playerStart )
@@ -154,21 +156,21 @@ public class StartScreenManager : MonoBehaviour
 
     private void FixedUpdate()
     {
-        // Acts on the flags GetInput last captured in Update.
+        // Acts on the presses Update kept since the last step.
         ProcessInput();
     }
 
     private void GetInput()
     {
         // Move and Accept are sampled only while the ground sprite is active. Otherwise moveVector
-        // and playerAccept keep their last values.
+        // keeps its last value.
         if ( lumietteGround.activeInHierarchy )
         {
-            playerAccept = player.GetButtonDown("Accept");
+            playerAccept |= player.GetButtonDown("Accept") && Time.timeScale > 0;
             moveVector.x = player.GetAxis("Move Horizontal");
             moveVector.y = player.GetAxis("Move Vertical");
         }
-        playerPause = player.GetButtonDown("UI Start");
+        playerPause |= player.GetButtonDown("UI Start") && Time.timeScale > 0;
     }
 
     private void ProcessInput()
@@ -192,6 +194,9 @@ public class StartScreenManager : MonoBehaviour
         {
             TogglePauseApartment();
         }
+        // Each press is acted on once.
+        playerAccept = false;
+        playerPause = false;
     }
 
     void TogglePauseApartment()

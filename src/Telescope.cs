@@ -30,12 +30,12 @@ public class Telescope : MonoBehaviour
 
     void Update()
     {
-        // Buttons are read only while the start prompt is shown; the last values stay in place
-        // after it hides.
+        // Buttons are read only while the start prompt is shown. A press is kept until FixedUpdate
+        // acts on it; none runs while time stands still, so a press then is not kept.
         if(startInputPrompt.activeInHierarchy)
         {
-            playerAccept = player.GetButtonDown("Accept");
-            playerCancel = player.GetButtonDown("Cancel");
+            playerAccept |= player.GetButtonDown("Accept") && Time.timeScale > 0;
+            playerCancel |= player.GetButtonDown("Cancel") && Time.timeScale > 0;
         }
     }
 
@@ -43,7 +43,7 @@ public class Telescope : MonoBehaviour
     {
         if(playerCancel)
         {
-            // One press starts the game once: the prompt is gone, so Update no longer clears it.
+            // One press starts the game once.
             playerCancel = false;
             // Disabling the collider stops the triggers from showing the prompt again during the
             // transition.
@@ -53,6 +53,7 @@ public class Telescope : MonoBehaviour
 
         if(playerAccept && !slowGameStart)
         {
+            playerAccept = false;
             GetComponent<Collider2D>().enabled = false;
             ssm.ActivateCamera(0);
             ssm.tutorialConfiner.SetActive(true);

@@ -90,6 +90,7 @@ public class TurretShoot : MonoBehaviour
             focus = false;
             aimVector.x = 0;
             aimVector.y = 0;
+            isTravisScott = player.GetButton("Travis Scott");
             return;
         }
         focus = player.GetButton("Focus");

@@ -29,8 +29,9 @@ public class Wardrobe : MonoBehaviour
 
     void Update()
     {
-        // Read in Update because GetButtonDown lasts only one frame; FixedUpdate acts on it.
-        playerAccept = player.GetButtonDown("UI Accept");
+        // Read in Update because GetButtonDown lasts only one frame; the press is kept until
+        // FixedUpdate acts on it. None runs while time stands still, so a press then is not kept.
+        playerAccept |= player.GetButtonDown("UI Accept") && Time.timeScale > 0;
     }
 
     void FixedUpdate()
@@ -41,6 +42,7 @@ public class Wardrobe : MonoBehaviour
             gallowsActive = true;
             Bellow();
         }
+        playerAccept = false;
     }
 
     void Bellow()
@@ -51,13 +53,12 @@ public class Wardrobe : MonoBehaviour
 
     void Quiet()
     {
-        // If no dialogue is open, gallowsActive stays true, so the wardrobe cannot open dialogue
-        // again.
+        // Walking away allows the dialogue again, also when it was already closed some other way.
+        gallowsActive = false;
         if(!gsm.isDialogActive)
         {
             return;
         }
-        gallowsActive = false;
         gsm.DestroyDialogue(false);
     }
 

@@ -201,6 +201,10 @@ public class ApartmentTests : GameTest
             Assert.Null(Find("Dialogue Box(Clone)"));
             Assert.Equal(0f, Bars);
         }
+        // Closed some other way before she walks away
+        Play("put Lumiette 2 -2", "wait 0.04", "press \"UI Accept\"", "wait 0.34", "send CinematicBars Hide 0.3", "put Lumiette -4 -2", "wait 0.34");
+        Play("put Lumiette 2 -2", "wait 0.04", "press \"UI Accept\"", "wait 0.34");
+        Assert.True(Gsm.isDialogActive);
     }
 
     [Fact]

@@ -100,6 +100,16 @@ public class BossTests : GameTest
     }
 
     [Fact]
+    public void PhaseTwoStopsMovingTheBossWhenTheFightEnds()
+    {
+        Fight();
+        Play(Away, Kill, "wait 2.1");
+        Vector3 nodes = Find("Nodes").transform.position;
+        Play("wait 0.5", Kill, "wait 3");
+        Assert.Equal(nodes + new Vector3(-2.5f, 0f), Pos());
+    }
+
+    [Fact]
     public void TimerRunningOutEndsThePhaseTheSameWay()
     {
         Fight();

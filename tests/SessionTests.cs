@@ -103,6 +103,22 @@ public class SessionTests : GameTest
     }
 
     [Fact]
+    public void BombHoldsAMooksAttackThenItAttacksOncePerInterval()
+    {
+        Stage();
+        Play(Lom + "BulletCancel", "wait 0.1", Lom + "SpawnPrefab 1", "wait 5.3");
+        Animator anim = Get<Animator>("Mook");
+        anim.SetBool("mookAttack", false);
+        Play("wait 0.6");
+        Assert.False(anim.GetBool("mookAttack"));
+        Play("wait 0.2");
+        Assert.True(anim.GetBool("mookAttack"));
+        anim.SetBool("mookAttack", false);
+        Play("wait 1.2");
+        Assert.False(anim.GetBool("mookAttack"));
+    }
+
+    [Fact]
     public void PortableCancelClearsOnlyBulletsInsideItsRadius()
     {
         Stage();

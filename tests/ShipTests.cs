@@ -37,6 +37,18 @@ public class ShipTests : GameTest
     }
 
     [Fact]
+    public void BombTurretIgnoresAimAndFiresStraightUpWhileTravisScottIsHeld()
+    {
+        Stage();
+        Get<TurretShoot>("Main Turret").isBomb = true; // the example's ship has no bomb turret
+        Play("axis \"Aim Horizontal\" -1", "wait 0.4");
+        Assert.Empty(MainShots());
+        Play("hold \"Travis Scott\"", "wait 0.1");
+        Assert.NotEmpty(MainShots());
+        Assert.All(MainShots(), s => Assert.Equal(Quaternion.identity, s.transform.rotation));
+    }
+
+    [Fact]
     public void MainShotReusedAfterTheFamiliarFiredItFliesFromTheMuzzleAtTheClampedAngle()
     {
         Stage();
@@ -221,5 +233,35 @@ public class ShipTests : GameTest
         Play("wait 6.8");
         Assert.False(ship.gameObject.activeSelf || mover.rail.gameObject.activeSelf);
         Assert.True(ship != null);
+    }
+
+    [Fact]
+    public void PooledMoverRidesItsRailAgainFromTheStartOnceTheRideIsOver()
+    {
+        EngineHost.LoadScene(1);
+        Mover prefab = Get<Mover>("Embiggened Ship One");
+        prefab.isPooled = true;
+        prefab.isLooping = false;
+        prefab.lifeTime = 6f;
+        Play("wait 6.1");
+        Mover mover = Get<Mover>("Embiggened Ship One(Clone)");
+        mover.rail.gameObject.SetActive(true);
+        mover.objToMove.gameObject.SetActive(true);
+        Play("wait 0.1");
+        Assert.True(mover.objToMove.position.x < -5f);
+    }
+
+    [Fact]
+    public void MoverWithNothingAssignedRidesItsOwnObjectAndRemovesIt()
+    {
+        EngineHost.LoadScene(1);
+        Mover prefab = Get<Mover>("Embiggened Ship One");
+        prefab.objToMove = null;
+        prefab.rail.transform.SetParent(null); // a rail of the scene's, outside the moved object
+        Play("wait 1.1");
+        Transform root = Find("Embiggened Ship One(Clone)").transform;
+        Near(new Vector3(-6f, 0f, 0f) + new Vector3(4f, -1f, 0f).normalized * 2.9f, root.position, 0.06f);
+        Play("wait 11");
+        Assert.Null(Find("Embiggened Ship One(Clone)"));
     }
 }

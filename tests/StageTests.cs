@@ -120,6 +120,18 @@ public class StageTests : GameTest
             seen[i] = Count("Ship Gun", "Spray") + "" + Count("Drip Gun 0", "Spray");
         }
         Assert.Equal("00,10,01,00,10,00,10,10", string.Join(",", seen));
+        // Re-enabled many times, as a pooled enemy's gun is, its timing stays within its jitter
+        GameObject gun = Find("Drip Gun 0");
+        gun.GetComponent<BasicAI>().startRng = 0.2f;
+        for (int i = 0; i < 100; i++)
+        {
+            gun.SetActive(false);
+            gun.SetActive(true);
+        }
+        Play("wait 0.46");
+        Assert.Equal(0, Count("Drip Gun 0", "Spray"));
+        Play("wait 0.44");
+        Assert.Equal(1, Count("Drip Gun 0", "Spray"));
     }
 
     [Fact]
@@ -132,7 +144,7 @@ public class StageTests : GameTest
         Assert.Equal("", label.text);
         Play(Manager + "SpawnPrefab 0", "put \"Lumiette Ship\" -2 -6", "hold \"Travis Scott\"", "wait 1.6", "release \"Travis Scott\"", "wait 0.5");
         Assert.Equal(1.8f, ChainBehaviour.cB.chain, 4);
-        Assert.Equal("2<size=5><color=#fffffff>Chain</color></size>", label.text);
+        Assert.Equal("2<size=5><color=#ffffff>Chain</color></size>", label.text);
         Assert.Equal(1000, Gsm.currentScore);
         Play("wait 3");
         Assert.Equal(3000, Gsm.currentScore);
