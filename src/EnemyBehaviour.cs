@@ -234,8 +234,8 @@ public class EnemyBehaviour : MonoBehaviour
                 // always 0.
                 Vector3 dropPos = new Vector3(Random.Range(transform.position.x - dropSpawnRange, transform.position.x+dropSpawnRange),
                     Random.Range(transform.position.y - dropSpawnRange, transform.position.y+dropSpawnRange), 0);
-                GameObject alm=objectPooler.SpawnFromPool(drops[i], transform.position, Quaternion.identity);
-                alm.transform.localPosition = dropPos;
+                GameObject drop=objectPooler.SpawnFromPool(drops[i], transform.position, Quaternion.identity);
+                drop.transform.localPosition = dropPos;
                 //For points after spawning power-up (3)
                 GameObject scorePopUp=objectPooler.SpawnFromPool("Score Popup", dropPos, Quaternion.identity);
                 TextMeshPro tMP = scorePopUp.GetComponentInChildren<TextMeshPro>();
@@ -269,8 +269,8 @@ public class EnemyBehaviour : MonoBehaviour
             {
                 Vector3 dropPos = new Vector3(Random.Range(transform.position.x - dropSpawnRange, transform.position.x+dropSpawnRange),
                     Random.Range(transform.position.y - dropSpawnRange, transform.position.y+dropSpawnRange), 0);
-                GameObject alm=objectPooler.SpawnFromPool(drops[i], transform.position, Quaternion.identity);
-                alm.transform.localPosition = dropPos;
+                GameObject drop=objectPooler.SpawnFromPool(drops[i], transform.position, Quaternion.identity);
+                drop.transform.localPosition = dropPos;
                 //For points after spawning power-up (3)
                 GameObject scorePopUp=objectPooler.SpawnFromPool("Score Popup", dropPos, Quaternion.identity);
                 TextMeshPro tMP = scorePopUp.GetComponentInChildren<TextMeshPro>();

@@ -180,21 +180,21 @@ public class PhaseBehaviour : MonoBehaviour
     //get data from number of attempts from player test prefs
     private void VerifyHistory(Phase passedPhase)
     {
-        string yes = passedPhase.playerPrefsName;
-        string jenner = yes + "attempts";
-        string moreJenner = yes + "success";
+        string prefsName = passedPhase.playerPrefsName;
+        string attemptsKey = prefsName + "attempts";
+        string successKey = prefsName + "success";
 
-        if (PlayerPrefs.HasKey(jenner) && PlayerPrefs.HasKey(moreJenner))
+        if (PlayerPrefs.HasKey(attemptsKey) && PlayerPrefs.HasKey(successKey))
         {
             // "00" pads to two digits: 3 successes in 7 attempts shows "History  03/07". The
             // MASTER check runs last, so it overrides the "99+" text.
-            testHistory.text = "History  " + PlayerPrefs.GetInt(moreJenner).ToString("00") + "/" + PlayerPrefs.GetInt(jenner).ToString("00");
-            if (PlayerPrefs.GetInt(jenner) > 99)
+            testHistory.text = "History  " + PlayerPrefs.GetInt(successKey).ToString("00") + "/" + PlayerPrefs.GetInt(attemptsKey).ToString("00");
+            if (PlayerPrefs.GetInt(attemptsKey) > 99)
             {
-                testHistory.text = "History  " + PlayerPrefs.GetInt(moreJenner).ToString() + "/99+";
+                testHistory.text = "History  " + PlayerPrefs.GetInt(successKey).ToString() + "/99+";
             }
 
-            if (PlayerPrefs.GetInt(moreJenner) > 99)
+            if (PlayerPrefs.GetInt(successKey) > 99)
             {
                 testHistory.text = "History  MASTER";
             }
@@ -203,15 +203,15 @@ public class PhaseBehaviour : MonoBehaviour
         else //if test prefs don't exist, create them
         {
             // Both keys are created at 0 so the display starts at "00/00".
-            PlayerPrefs.SetInt(jenner, 0);
-            PlayerPrefs.SetInt(moreJenner, 0);
+            PlayerPrefs.SetInt(attemptsKey, 0);
+            PlayerPrefs.SetInt(successKey, 0);
 
-            testHistory.text = "History  " + PlayerPrefs.GetInt(moreJenner).ToString("00") + "/" + PlayerPrefs.GetInt(jenner).ToString("00");
-            if (PlayerPrefs.GetInt(jenner) > 99)
+            testHistory.text = "History  " + PlayerPrefs.GetInt(successKey).ToString("00") + "/" + PlayerPrefs.GetInt(attemptsKey).ToString("00");
+            if (PlayerPrefs.GetInt(attemptsKey) > 99)
             {
-                testHistory.text = "History  " + PlayerPrefs.GetInt(moreJenner).ToString() + "/99+";
+                testHistory.text = "History  " + PlayerPrefs.GetInt(successKey).ToString() + "/99+";
             }
-            if (PlayerPrefs.GetInt(moreJenner) > 99)
+            if (PlayerPrefs.GetInt(successKey) > 99)
             {
                 testHistory.text = "History  MASTER";
             }
@@ -287,17 +287,17 @@ public class PhaseBehaviour : MonoBehaviour
         if (testName.Length == 0)
             return;
 
-        string isuzu = testName + "attempts";
-        if (!PlayerPrefs.HasKey(isuzu))
+        string attemptsKey = testName + "attempts";
+        if (!PlayerPrefs.HasKey(attemptsKey))
         {
-            PlayerPrefs.SetInt(isuzu, 0);
+            PlayerPrefs.SetInt(attemptsKey, 0);
         }
 
-        if (PlayerPrefs.HasKey(isuzu))
+        if (PlayerPrefs.HasKey(attemptsKey))
         {
-            int no = PlayerPrefs.GetInt(isuzu);
-            no++;
-            PlayerPrefs.SetInt(isuzu, no);
+            int attempts = PlayerPrefs.GetInt(attemptsKey);
+            attempts++;
+            PlayerPrefs.SetInt(attemptsKey, attempts);
         }
     }
 
@@ -307,18 +307,18 @@ public class PhaseBehaviour : MonoBehaviour
         if (testName.Length == 0)
             return;
 
-        string glyph = testName + "success";
+        string successKey = testName + "success";
 
-        if (!PlayerPrefs.HasKey(glyph))
+        if (!PlayerPrefs.HasKey(successKey))
         {
-            PlayerPrefs.SetInt(glyph, 0);
+            PlayerPrefs.SetInt(successKey, 0);
         }
 
-        if (PlayerPrefs.HasKey(glyph))
+        if (PlayerPrefs.HasKey(successKey))
         {
-            int no = PlayerPrefs.GetInt(glyph);
-            no++;
-            PlayerPrefs.SetInt(glyph, no);
+            int successes = PlayerPrefs.GetInt(successKey);
+            successes++;
+            PlayerPrefs.SetInt(successKey, successes);
         }
     }
 
@@ -467,10 +467,10 @@ public class PhaseBehaviour : MonoBehaviour
                 GameObject.Find("Stage Clear Score Process").GetComponent<HighScoreBehaviour>().SetPlayerPrefsScores();
                 Debug.Log("PlayerPrefs Scores updated");
 
-                string light = gsm.RetrieveScore().ToString();
+                string totalScore = gsm.RetrieveScore().ToString();
                 epicText.GetComponentInChildren<TextMeshProUGUI>().text = "<color=yellow>Clear Bonus  </color>+" + bossB.awardAmt + 
                     "\n<color=yellow>Chain Bonus  </color>+" + chainBon + "\n<color=yellow>Graze Bonus  </color>+" + grzBon + "\n<color=yellow>Experience Bonus  </color>+" +
-                    expBon + "\n\n<size=69><color=yellow><b>Total  </color>" + light + "</b></size>";
+                    expBon + "\n\n<size=69><color=yellow><b>Total  </color>" + totalScore + "</b></size>";
 
                 StartCoroutine(StaggerRewards());
             }
@@ -489,8 +489,8 @@ public class PhaseBehaviour : MonoBehaviour
         //First, give player money
         PlayerPrefs.SetString("CreditBalance", "" + gotDaMoney);
 
-        GameObject guhMoney = Instantiate(creditBalanceUpdate, GameObject.Find("Chain Spawn Loc").transform);
-        guhMoney.GetComponentInChildren<Text>().text = "+" + "" + gsm.RetrieveScore().ToString() + " Credits";
+        GameObject creditPopup = Instantiate(creditBalanceUpdate, GameObject.Find("Chain Spawn Loc").transform);
+        creditPopup.GetComponentInChildren<Text>().text = "+" + "" + gsm.RetrieveScore().ToString() + " Credits";
         Debug.Log("New account balance: " + PlayerPrefs.GetString("CreditBalance"));
 
         yield return new WaitForSeconds(2.69f);

@@ -28,7 +28,7 @@ public class ShootForward : MonoBehaviour
     {
         if(other.CompareTag("Enemy"))
         {
-            Lol();
+            Hit();
         }
     }
 
@@ -36,7 +36,7 @@ public class ShootForward : MonoBehaviour
     /// Order matters: the hit effect is spawned before the bullet is deactivated or destroyed,
     /// while its position is still valid.
     /// </summary>
-    void Lol()
+    void Hit()
     {
         ChainBehaviour.ChangeChain(0.1f);
         if(hitFx!=string.Empty)
