@@ -81,16 +81,13 @@ public class DebugModeManager : MonoBehaviour
 
     void ProcessInput()
     {
-        const bool b = true;
-
         //Toggles the dialogue prompt (mainly for when you put in a new message while the game is running)
         if (f1Pressed) {
-            var a = dialogueDebugToggled;
-            if(!a) {
+            if(!dialogueDebugToggled) {
                 gsm.SpawnDialogue();
                 gsm.SetDialogue(0);
                 dialogueDebugToggled = true;
-            } else if(a == b) {
+            } else {
                 gsm.DestroyDialogue(false);
                 dialogueDebugToggled = false;
             }

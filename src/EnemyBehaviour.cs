@@ -93,16 +93,14 @@ public class EnemyBehaviour : MonoBehaviour
     }
     public void ActivateMover()
     {
-        bool stop = true;
         if (mover != null && bossB == null)
         {
-            // stop is always true, so this returns when doesStop is false.
-            if (doesStop == !stop)
+            if (!doesStop)
             {
                 return;
             }
             //Toggles mover motion repeatedly, starting after stopBegin and repeating every stopRepeatTime
-            else if (doesStop == stop)
+            else
             {
                 InvokeRepeating("CallToggleMotion", stopBegin, stopRepeatTime);
             }

@@ -52,7 +52,7 @@ public class HurtToPlayer : MonoBehaviour
             // No poof is spawned when deactivated at y 10 or above.
             if (transform.position.y < 10)
             {
-                GameObject poof=ObjectPooler.oP.SpawnFromPool("POCPoof", transform.position, Quaternion.identity);
+                ObjectPooler.oP.SpawnFromPool("POCPoof", transform.position, Quaternion.identity);
             }
         }
     }

@@ -38,19 +38,13 @@ public class Mover : MonoBehaviour {
     void Startup() {
         // The fallback is needed here already: the removal below uses objToMove.
         if (objToMove == null) objToMove = this.transform;
-        bool b = true;
-        var a = isGoingToDie;
-        if(!a) {
-        } else if(a == b) {
+        if(isGoingToDie) {
             if(isPooled){
                 StartCoroutine("DelayedIrenicus");
             } else {
                 Destroy(objToMove.gameObject, this.lifeTime);
                 Destroy(rail.gameObject, this.lifeTime);
             }
-
-        } else {
-            Debug.Log("You fucked up!"); //you shouldn't see this
         }
     }
 
@@ -81,7 +75,7 @@ public class Mover : MonoBehaviour {
         // Dividing by the segment length keeps speed in world units per second. For example, speed
         // 2.69 on a 5-unit segment advances transition by about 0.54 each second.
         float dist = (rail.nodes[currentSeg + 1].position - rail.nodes[currentSeg].position).magnitude;
-        float delta = Time.deltaTime * 1.0f / dist * speed;
+        float delta = Time.deltaTime / dist * speed;
 
         transition += (forward) ? delta : -delta;
 
@@ -144,7 +138,7 @@ public class Mover : MonoBehaviour {
                 }
             }
         }
-        objToMove.position = (Vector3)rail.PositionOnRail(currentSeg, transition, mode);
+        objToMove.position = rail.PositionOnRail(currentSeg, transition, mode);
         if (isRotating)
         {
             objToMove.rotation = rail.Orientation(currentSeg, transition);

@@ -127,7 +127,6 @@ public class PhaseBehaviour : MonoBehaviour
 
     public void AssignPhaseValues()
     {
-        bool passMe = true;
         // The timer is always started by its string name, so it can be stopped by name here.
         // Otherwise the previous phase's countdown keeps running and calls bossB.Death.
         StopCoroutine("ActivateTimer");
@@ -145,7 +144,7 @@ public class PhaseBehaviour : MonoBehaviour
                 testsBackdrop.SetActive(false);
             }
         }
-        else if (aPhase.isTest == passMe)
+        else
         {
             testName.text = aPhase.phaseName;
             SetBonus(aPhase.timer);
@@ -160,10 +159,6 @@ public class PhaseBehaviour : MonoBehaviour
             VerifyHistory(aPhase);
 
             AddTestAttempt(aPhase.playerPrefsName);
-        }
-        else
-        {
-            Debug.Log("You fucked up");
         }
 
         //Shared stuff
@@ -490,7 +485,7 @@ public class PhaseBehaviour : MonoBehaviour
         PlayerPrefs.SetString("CreditBalance", "" + gotDaMoney);
 
         GameObject creditPopup = Instantiate(creditBalanceUpdate, GameObject.Find("Chain Spawn Loc").transform);
-        creditPopup.GetComponentInChildren<Text>().text = "+" + "" + gsm.RetrieveScore().ToString() + " Credits";
+        creditPopup.GetComponentInChildren<Text>().text = "+" + gsm.RetrieveScore().ToString() + " Credits";
         Debug.Log("New account balance: " + PlayerPrefs.GetString("CreditBalance"));
 
         yield return new WaitForSeconds(2.69f);

@@ -18,12 +18,12 @@ public class TrackTarget : MonoBehaviour {
         // throws.
         if (target == null) target = GameObject.Find("Lumiette").transform;
      
-        if (tracker == null)  tracker = this.transform.parent.transform;
+        if (tracker == null)  tracker = this.transform.parent;
     }
 
 	void FixedUpdate() {
         if (target != null) {
-            Vector2 direction = (Vector2)((target.position - tracker.position));
+            Vector2 direction = target.position - tracker.position;
             float angle = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
 
             // Atan2 gives the angle from the +x axis. With zMod 90, the tracker's local up points

@@ -166,7 +166,7 @@ public class TurretShoot : MonoBehaviour
         {
             if(aimVector.sqrMagnitude>0 || isTravisScott)
             {
-                laser.enabled = true;;
+                laser.enabled = true;
             }
             else
             {
