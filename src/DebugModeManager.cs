@@ -49,7 +49,7 @@ public class DebugModeManager : MonoBehaviour
     }
 
     void MaxPow () {
-        gsm.ChangeStatInstant("pow", 6999999);
+        gsm.ChangeStatInstant("pow", GameSessionManager.powMax);
     }
 
     IEnumerator JonIrenicus () {

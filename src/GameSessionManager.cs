@@ -27,12 +27,12 @@ public class GameSessionManager : MonoBehaviour
 
     //Stats
     public int currentScore;
-    public int currentLives = 3;
+    public int currentLives = defaultLives;
     public int lifePieces;
     public int defaultLifePieceMax = 5;
     public int pow;
     const int defaultLives = 3;
-    const int powMax = 6999999;
+    public const int powMax = 6999999;
     /// <summary>
     /// Score for each enemy bullet cleared by a cancel that awards points.
     /// </summary>

@@ -100,13 +100,13 @@ public class StartScreenManager : MonoBehaviour
     private IEnumerator DelayedIrenicus()
     {
         yield return new WaitForSeconds(1.42f);
-        gsm.ChangeStatInstant("pow", 6999999);
+        gsm.ChangeStatInstant("pow", GameSessionManager.powMax);
         ampleTime = true;
     }
 
     private void MaxPow()
     {
-        gsm.ChangeStatInstant("pow", 6999999);
+        gsm.ChangeStatInstant("pow", GameSessionManager.powMax);
     }
 
     public void ActivateCamera(int index)
