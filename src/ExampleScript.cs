@@ -12,7 +12,7 @@ public class ExampleScript : MonoBehaviour
             GUILayout.BeginHorizontal();
             GUILayout.Label(v.name, GUILayout.Width(150));
             // Shown as a percentage: 0.25 prints 25.0000%.
-            GUILayout.Label(string.Empty + (v.actualValue * 100).ToString("00.0000") + "%");
+            GUILayout.Label((v.actualValue * 100).ToString("00.0000") + "%");
             GUILayout.EndHorizontal();
         }
     }
