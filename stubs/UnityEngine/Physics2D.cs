@@ -13,8 +13,7 @@ namespace UnityEngine
         // Centre in the world: the transform's position.
         internal Vector2 Center()
         {
-            Vector3 p = transform.position;
-            return new Vector2(p.x, p.y);
+            return transform.position;
         }
 
         // Radius in the world for a circle, below 0 for a box.
